@@ -1,0 +1,10 @@
+namespace TorbeZa.Common
+{
+    public class RefreshMessage
+    {
+        public RefreshMessage()
+        {
+
+        }
+    }
+}
