@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms;
 using System.Text.RegularExpressions;
+using TorbeZa.Common;
 
 
 namespace TorbeZa

@@ -70,7 +70,7 @@ namespace TorbeZa.Droid
         void RegisterWithGCM ()
         {
             // This variant never registers, so HaveToken stays false.
-            if (App.AppType == AppType.Plum_Merchant) {
+            if (App.AppType == AppType.DorveNia) {
                 return;
             }
             gcm = Android.Gms.Gcm.GoogleCloudMessaging.GetInstance (this);

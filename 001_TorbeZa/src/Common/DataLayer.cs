@@ -5,7 +5,7 @@ namespace TorbeZa.Common
 {
 	public class DataLayer
 	{
-        private static string BaseUri = "https://rewards.example/MyPRAPI";
+        private static string BaseUri = Environment.GetEnvironmentVariable("TORBEZA_API_URL") ?? "https://rewards.example/MyPRAPI";
 
         private static string LoginUri = "{0}/LoginPRP/{1}";
         private static string GetTimeLineDataUri = "{0}/GetTimeLineDataPRP/{1}";

@@ -16,7 +16,7 @@ namespace TorbeZa.Common
 		public static void LocateViaGoogle(string query, Completed<GeocoderResult> completed)
 		{
 
-			string googleApiBaseAddress = "http://maps.googleapis.com/maps/api/geocode/xml?sensor=false&address=";
+			string googleApiBaseAddress = (Environment.GetEnvironmentVariable("TORBEZA_GEOCODER_URL") ?? "http://maps.googleapis.com") + "/maps/api/geocode/xml?sensor=false&address=";
 
 			// The query is appended as is, so a caller must URL-encode it first; spaces or "&"
 			// would otherwise alter the request.
