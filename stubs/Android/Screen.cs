@@ -244,6 +244,11 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var section in table.Root)
                     foreach (var cell in section)
                     {
+                        if (cell is ViewCell)
+                        {
+                            Describe(((ViewCell)cell).View, names);
+                            continue;
+                        }
                         string cellName;
                         names.TryGetValue(cell, out cellName);
                         var text = Text(cell);
@@ -296,7 +301,7 @@ namespace Xamarin.Forms.Platform.Android
                 return "[" + entry.Placeholder + "] " + (entry.IsPassword ? new string('*', (entry.Text ?? "").Length) : entry.Text);
             var search = view as SearchBar;
             if (search != null)
-                return "[" + (search.Placeholder ?? "search") + "] " + search.Text;
+                return "[" + search.Placeholder + "] " + search.Text;
             var button = view as Button;
             if (button != null)
                 return "(" + button.Text + ")" + (button.IsEnabled ? "" : " disabled");
@@ -348,8 +353,7 @@ namespace Xamarin.Forms.Platform.Android
         /// </summary>
         static void Command(string line)
         {
-            var words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
-            var verb = words[0];
+            var verb = line.Split(' ')[0];
             if (verb == "ok")
             {
                 AlertArguments alert;
@@ -377,14 +381,16 @@ namespace Xamarin.Forms.Platform.Android
             if (verb == "tab")
             {
                 var tabs = chain.OfType<TabbedPage>().Last();
-                var title = line.Substring(4).Trim();
+                var title = line.Substring(3).Trim();
                 tabs.CurrentPage = tabs.Children.FirstOrDefault(c => c.Title == title) ?? throw new ArgumentException("no tab " + title);
                 return;
             }
-            if (words.Length < 2)
-                throw new ArgumentException("usage: " + verb + " T ...");
-            var target = Find(words[1]).Element;
-            var rest = words.Length > 2 ? words[2] : string.Empty;
+            // A target may have spaces: type takes one word before its text, pick, date and
+            // select take the last word as their value, and the others take the rest.
+            var argument = line.Substring(verb.Length).Trim();
+            var split = verb == "type" ? argument.IndexOf(' ') : "pick date select".Contains(verb) ? argument.LastIndexOf(' ') : -1;
+            var target = Find(split < 0 ? argument : argument.Substring(0, split)).Element;
+            var rest = split < 0 ? string.Empty : argument.Substring(split + 1);
             switch (verb)
             {
                 case "type":
