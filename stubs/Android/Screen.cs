@@ -185,7 +185,8 @@ namespace Xamarin.Forms.Platform.Android
                 lines.AddRange(opened.Select(u => "opened: " + u));
                 opened.Clear();
             }
-            Console.WriteLine(string.Join(Environment.NewLine, lines));
+            // A blank line ends each screen.
+            Console.WriteLine(string.Join(Environment.NewLine, lines) + Environment.NewLine);
         }
 
         static string Join(string separator, params string[] parts)
