@@ -19,10 +19,7 @@ namespace Android.Content
 
         public Intent(string action)
         {
-            Action = action;
         }
-
-        public string Action { get; private set; }
 
         public Intent PutExtra(string name, object value)
         {

@@ -17,7 +17,7 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
+        static bool IsInitialized;
 
         public static void Init(Context activity, Bundle bundle)
         {

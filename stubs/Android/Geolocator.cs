@@ -22,7 +22,7 @@ namespace XLabs.Platform.Services.Geolocation
         {
             if (position == null)
                 return Task.FromException<Position>(new InvalidOperationException("Location is off."));
-            return Task.FromResult(new Position { Latitude = position.Latitude, Longitude = position.Longitude, Timestamp = DateTimeOffset.Now });
+            return Task.FromResult(new Position { Latitude = position.Latitude, Longitude = position.Longitude });
         }
 
         public void StartListening(uint minTime, double minDistance, bool includeHeading)

@@ -11,7 +11,6 @@ namespace XLabs.Platform.Services.Geolocation
 
     public class Position
     {
-        public DateTimeOffset Timestamp { get; set; }
         public double Latitude { get; set; }
         public double Longitude { get; set; }
     }
