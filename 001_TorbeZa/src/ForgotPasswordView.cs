@@ -50,13 +50,13 @@ namespace TorbeZa
 				return;
 			}
 
-			DataLayer.Register(phoneNumber, async x =>
+			DataLayer.Register(phoneNumber, x =>
 				{
 					// error returns zero rows so same as invalid phone
 					if (x.Cancelled || x.Error != null || x.LoginRequired || x.NotConnected)
 					{
-						await DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorInvalidPhone2, 
-							Consts.AlertMessageButtonOK);
+						Device.BeginInvokeOnMainThread(() => DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorInvalidPhone2, 
+							Consts.AlertMessageButtonOK));
 						return;
 					}
 

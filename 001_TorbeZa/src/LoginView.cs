@@ -148,7 +148,7 @@ namespace TorbeZa
 			{
 				loginStack.IsVisible = true;
 				userEntry.Text = App.Phone;
-				userEntry.Text = string.Empty;
+				pwEntry.Text = string.Empty;
 				App.CredsInvalidated = false;
 			}
 			else

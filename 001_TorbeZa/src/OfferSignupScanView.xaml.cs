@@ -18,7 +18,8 @@ namespace TorbeZa
 			{
 				var text = searchBar.Text;
 
-				DataLayer.SendKeyword(text, new Completed<string>((result) => {
+				// The callback may arrive off the UI thread, so the reply is shown on it.
+				DataLayer.SendKeyword(text, new Completed<string>((result) => Device.BeginInvokeOnMainThread(() => {
 					
 					// A login failure also clears the stored user so the user is asked to log in
 					// again.
@@ -38,7 +39,7 @@ namespace TorbeZa
 						searchBar.Text = string.Empty;
 						App.RefreshTimeLineOnLoad = true;
 					}
-				}));
+				})));
 			};
 
 			imgInstructions.Aspect = Aspect.AspectFill;

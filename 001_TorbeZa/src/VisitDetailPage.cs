@@ -62,7 +62,7 @@ namespace TorbeZa
 			{
 				Padding = new Thickness(20),
 				Orientation = StackOrientation.Vertical,
-				IsVisible = (timeLineDetail.CouponText != string.Empty)
+				IsVisible = !string.IsNullOrEmpty(timeLineDetail.CouponText)
 			};
 			serverInfo = new Label 
 			{ 

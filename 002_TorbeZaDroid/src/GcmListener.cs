@@ -14,7 +14,8 @@ namespace TorbeZa.Droid
     {
         public override void OnMessageReceived(string from, Bundle data)
         {
-            MessagingCenter.Send(new RefreshMessage(), "Refresh");
+            // Android calls the service on a worker thread; the timeline reloads on the UI thread.
+            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(new RefreshMessage(), "Refresh"));
         }
     }
 }

@@ -24,7 +24,8 @@ namespace TorbeZa.Droid
 
         /// <summary>
         /// Static, so it outlives this activity instance; when the activity is recreated the
-        /// one-time setup below is skipped and only a new App is loaded.
+        /// one-time setup below is skipped, and Forms is set up with the new activity before a new
+        /// App is loaded.
         /// </summary>
         static bool hasBeenCreated = false;
 
@@ -53,10 +54,10 @@ namespace TorbeZa.Droid
                 // resolve IGeolocator.
                 XLabs.Ioc.Resolver.SetResolver (container.GetResolver ());
 
-                Xamarin.Forms.Forms.Init (this, bundle);
-
                 hasBeenCreated = true;
             }
+
+            Xamarin.Forms.Forms.Init (this, bundle);
 
             LoadApplication (new App ());
         }

@@ -8,6 +8,7 @@ using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Android.App;
 using Android.Gms.Gcm;
 using Android.OS;
@@ -46,6 +47,7 @@ namespace Xamarin.Forms.Platform.Android
         static int operations;
         static int mainThread;
         static Application application;
+        static readonly HashSet<Element> watched = new HashSet<Element>();
         static List<Page> chain = new List<Page>();
         static List<Shown> shown = new List<Shown>();
 
@@ -75,6 +77,7 @@ namespace Xamarin.Forms.Platform.Android
             SynchronizationContext.SetSynchronizationContext(new LoopContext());
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, "Xamarin.SendAlert", (page, args) =>
             {
+                CheckThread();
                 lock (alerts) alerts.Add(args);
             });
             Execute(start);
@@ -120,6 +123,23 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
+        /// <summary>
+        /// As Android's views do, a shown element and an alert refuse any thread but the main one.
+        /// </summary>
+        static void Watch(Element element)
+        {
+            if (watched.Add(element))
+                element.PropertyChanged += (sender, e) => CheckThread();
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                Watch(child);
+        }
+
+        static void CheckThread()
+        {
+            if (!IsMainThread)
+                throw new InvalidOperationException("Only the original thread that created a view hierarchy can touch its views.");
+        }
+
         static bool AlertOpen()
         {
             lock (alerts) return alerts.Count > 0;
@@ -159,6 +179,8 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var page in now)
                     page.IsPlatformEnabled = true;
                 chain = now;
+                foreach (var page in now)
+                    Watch(page);
                 foreach (var page in now)
                     page.SendAppearing();
                 WaitQuiet();
@@ -376,7 +398,8 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var service = typeof(Screen).Assembly.GetTypes().First(t => t.IsSubclassOf(typeof(GcmListenerService))
                     && t.GetCustomAttribute<ServiceAttribute>() != null);
-                ((GcmListenerService)Activator.CreateInstance(service)).OnMessageReceived("gcm", new Bundle());
+                // Android hands a message to the listener service on a worker thread.
+                Task.Run(() => ((GcmListenerService)Activator.CreateInstance(service)).OnMessageReceived("gcm", new Bundle())).Wait();
                 return;
             }
             if (verb == "tab")

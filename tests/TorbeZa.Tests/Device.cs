@@ -37,7 +37,7 @@ public sealed class Phone : IDisposable
     readonly Process process;
     readonly BlockingCollection<string> lines = new();
 
-    public Phone(string apiUrl, string gps = RapidCity, string home = null)
+    public Phone(string apiUrl, string gps = RapidCity, string home = null, string culture = null)
     {
         Home = home ?? Directory.CreateTempSubdirectory("torbeza").FullName;
         var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "TorbeZaDroid.dll"))
@@ -48,6 +48,8 @@ public sealed class Phone : IDisposable
         start.Environment["TORBEZA_API_URL"] = apiUrl + "/MyPRAPI";
         start.Environment["TORBEZA_GEOCODER_URL"] = apiUrl;
         start.Environment["TORBEZA_GPS"] = gps;
+        if (culture != null)
+            start.Environment["LC_ALL"] = culture;
         process = Process.Start(start);
         process.OutputDataReceived += (s, e) => { if (e.Data != null) lines.Add(e.Data); else lines.CompleteAdding(); };
         process.BeginOutputReadLine();
@@ -78,6 +80,8 @@ public sealed class Phone : IDisposable
         string line;
         while (lines.TryTake(out line, TimeSpan.FromSeconds(60)) && line != "")
             screen.Add(line);
+        // The screen prints an exception that reached it behind "! ".
+        Xunit.Assert.DoesNotContain(screen, l => l.StartsWith("! "));
         return string.Join("\n", screen);
     }
 

@@ -19,16 +19,16 @@ public class JobTests : IDisposable
         rewards.Dispose();
     }
 
-    Phone Start(string gps = Phone.RapidCity, string home = null)
+    Phone Start(string gps = Phone.RapidCity, string home = null, string culture = null)
     {
-        var phone = new Phone(rewards.Url, gps, home);
+        var phone = new Phone(rewards.Url, gps, home, culture);
         phones.Add(phone);
         return phone;
     }
 
-    Phone LogIn(string gps = Phone.RapidCity)
+    Phone LogIn(string gps = Phone.RapidCity, string culture = null)
     {
-        var phone = Start(gps);
+        var phone = Start(gps, culture: culture);
         phone.Do("type userEntry " + Ann, "type pwEntry plum1", "tap btnLogin");
         return phone;
     }
@@ -157,6 +157,10 @@ public class JobTests : IDisposable
         Assert.DoesNotContain("lstStores 2", screen);
         screen = phone.Do("type searchBar Atlantis", "enter searchBar");
         Assert.Contains("alert: Error | Unable to retrieve data for the given location.", screen);
+
+        rewards.Dispose();
+        screen = phone.Do("ok", "type searchBar Denver", "enter searchBar");
+        Assert.Contains("alert: Error | Unable to retrieve data. Please check your wifi/cellular connection", screen);
     }
 
     [Fact]
@@ -199,6 +203,20 @@ public class JobTests : IDisposable
         Assert.Contains("alert: Saved | Your profile has been saved", screen);
         var ann = Customer();
         Assert.Equal(("Annie", "M", new DateTime(1990, 1, 31)), (ann.FirstName, ann.Gender, ann.DateOfBirth.Value.Date));
+
+        screen = phone.Do("ok", "pick genderPicker 0", "tap btnSave", "ok", "tab More", "tab Profile");
+        Assert.Contains("genderPicker: < >", screen);
+    }
+
+    [Fact]
+    public void GermanDevice_SendsDatesAndPositionsTheServerReads()
+    {
+        var phone = LogIn(culture: "de_DE.UTF-8");
+        AddVisit(100, 4);
+        Assert.Contains("Visit @ Mile High Deli", phone.Do("tap Refresh"));
+        Assert.Contains("lstStores 1: Bella Pizza", phone.Do("tab Explore"));
+        phone.Do("tab Profile", "date dobPicker 1990-01-31", "tap btnSave");
+        Assert.Equal(new DateTime(1990, 1, 31), Customer().DateOfBirth.Value.Date);
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 namespace TorbeZa.Common
 {
@@ -54,7 +55,7 @@ namespace TorbeZa.Common
         {
             string parameters = string.Format("?cellPhone={0}&password={1}&deviceAddress={2}&platformID={3}&groupID={4}&date={5}&version={6}&appID={7}",
                 Encode(App.Phone), Encode(App.PW), Encode(App.DeviceToken()),
-                App.PlatformID, App.GroupID, date.ToString("yyyyMMMdd"), App.GetVersion(),
+                App.PlatformID, App.GroupID, date.ToString("yyyyMMMdd", CultureInfo.InvariantCulture), App.GetVersion(),
                 App.AppID);
             var uri = new Uri(string.Format(GetTimeLineDataUri, BaseUri, parameters));
 
@@ -78,7 +79,7 @@ namespace TorbeZa.Common
             int distance,
             Completed<List<CampaignFinder>> callback)
         {
-            string parameters = string.Format("?cellPhone={0}&password={1}&deviceAddress={2}&platformID={3}&groupID={4}&latitude={5}&longitude={6}&distance={7}&appID={8}",
+            string parameters = string.Format(CultureInfo.InvariantCulture, "?cellPhone={0}&password={1}&deviceAddress={2}&platformID={3}&groupID={4}&latitude={5}&longitude={6}&distance={7}&appID={8}",
              Encode(App.Phone), Encode(App.PW), Encode(App.DeviceToken()),
              App.PlatformID, App.GroupID, latitude, longitude, distance, App.AppID);
             var uri = new Uri(string.Format(FindCouponsUri, BaseUri, parameters));
@@ -113,7 +114,7 @@ namespace TorbeZa.Common
             string email, string zipCode, bool otherOffers,
             Completed<UserProfile> callback)
         {
-            string parameters = string.Format("?cellPhone={0}&password={1}&deviceAddress={2}&platformID={3}&groupID={4}&firstName={5}&lastName={6}&birthDate={7}&gender={8}&email={9}&zipcode={10}&otherOffers={11}",
+            string parameters = string.Format(CultureInfo.InvariantCulture, "?cellPhone={0}&password={1}&deviceAddress={2}&platformID={3}&groupID={4}&firstName={5}&lastName={6}&birthDate={7}&gender={8}&email={9}&zipcode={10}&otherOffers={11}",
                 Encode(App.Phone), Encode(App.PW), Encode(App.DeviceToken()),
                 App.PlatformID, App.GroupID, Encode(firstName),
                 Encode(lastName), birthDate, Encode(gender), Encode(email), Encode(zipCode),
@@ -244,7 +245,7 @@ namespace TorbeZa.Common
 
         public static void GetMerchantsByLocation(double latitude, double longitude, int distance, Completed<List<MerchantListing>> callback)
         {
-            string parameters = string.Format("?latitude={0}&longitude={1}&distance={2}",
+            string parameters = string.Format(CultureInfo.InvariantCulture, "?latitude={0}&longitude={1}&distance={2}",
                 latitude, longitude, distance);
             var uri = new Uri(string.Format(FindMerchantsUri, BaseUri, parameters));
 

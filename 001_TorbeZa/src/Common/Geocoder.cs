@@ -27,6 +27,18 @@ namespace TorbeZa.Common
 				GeocoderResult gResult = new GeocoderResult();
 				CompletedArgs<GeocoderResult> groupResult = new CompletedArgs<GeocoderResult>();
 
+				// A failed request has no text to read: its flags are handed on, with no result.
+				if (result.Result == null)
+				{
+					groupResult.Error = result.Error;
+					groupResult.Cancelled = result.Cancelled;
+					groupResult.LoginRequired = result.LoginRequired;
+					groupResult.NotConnected = result.NotConnected;
+					if (completed != null)
+						completed.Invoke(groupResult);
+					return;
+				}
+
 	 			XDocument xmlGeoResult = XDocument.Parse(result.Result);
 
 				var status = from item in xmlGeoResult.Descendants("GeocodeResponse").Elements("status")

@@ -11,10 +11,12 @@ namespace TorbeZa.Views
     public partial class FindLocationsView : ContentPage
     {
         /// <summary>
-        /// Center of the most recent search, set only in GetLocations; detail pages and map
-        /// recentering use it, so they follow the last search even when it was by typed address.
+        /// Center of the most recent search and whether there was one, set only in GetLocations;
+        /// detail pages and map recentering use it, so they follow the last search even when it
+        /// was by typed address.
         /// </summary>
         double lat, lon;
+        bool searched;
         Map map = new Map();
         ObservableCollection<CampaignFinder> campFinders = new ObservableCollection<CampaignFinder>();
         /// <summary>
@@ -50,33 +52,38 @@ namespace TorbeZa.Views
                 SetIndicator(true);
                 Geocoder.LocateViaGoogle(searchBar.Text, (r) =>
                 {
-                    labelGpsNotFound.IsVisible = false;
-                    // An expired login clears the user session instead of showing a GPS error;
-                    // each failure path turns off the spinner before returning, because no later
-                    // callback would.
-                    if (r.LoginRequired == true)
+                    // The callback may arrive off the UI thread; control changes are marshalled
+                    // to it.
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        SetIndicator(false);
-                        DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorCreds, Consts.AlertMessageButtonOK);
-                        App.InvalidateUser();
-                        return;
-                    }
-                    else if (r.NotConnected == true)
-                    {
-                        SetIndicator(false);
-                        DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
-                        return;
-                    }
+                        labelGpsNotFound.IsVisible = false;
+                        // An expired login clears the user session instead of showing a GPS error;
+                        // each failure path turns off the spinner before returning, because no later
+                        // callback would.
+                        if (r.LoginRequired == true)
+                        {
+                            SetIndicator(false);
+                            DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorCreds, Consts.AlertMessageButtonOK);
+                            App.InvalidateUser();
+                            return;
+                        }
+                        else if (r.NotConnected == true)
+                        {
+                            SetIndicator(false);
+                            DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
+                            return;
+                        }
 
-                    if (r.Error != null || r.Result == null)
-                    {
-                        SetIndicator(false);
-                        DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageGPSAddressNotFound, Consts.AlertMessageButtonOK);
-                        return;
-                    }
+                        if (r.Error != null || r.Result == null)
+                        {
+                            SetIndicator(false);
+                            DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageGPSAddressNotFound, Consts.AlertMessageButtonOK);
+                            return;
+                        }
 
-                    SetIndicator(true);
-                    GetLocations(r.Result.Latitude, r.Result.Longitude);
+                        SetIndicator(true);
+                        GetLocations(r.Result.Latitude, r.Result.Longitude);
+                    });
                 });
             };
 
@@ -136,9 +143,10 @@ namespace TorbeZa.Views
                     tb.Icon = new FileImageSource { File = Consts.IconList };
                     map.IsVisible = true;
                     // Centers on the last search point with the same 50-mile radius used for the
-                    // campaign query.
-                    map.MoveToRegion(MapSpan.FromCenterAndRadius(
-                        new Position(lat, lon), Distance.FromMiles(50)));
+                    // campaign query; before any search, on the wide default region.
+                    map.MoveToRegion(searched ? MapSpan.FromCenterAndRadius(
+                        new Position(lat, lon), Distance.FromMiles(50)) : MapSpan.FromCenterAndRadius(
+                        new Position(44.5, -103.5), Distance.FromMiles(1200)));
                     
                 }
                 else
@@ -196,8 +204,7 @@ namespace TorbeZa.Views
             {
                 searchedByGps = true;
                 SetIndicator(true);
-                // Any exception while getting the position is swallowed. In that case the spinner
-                // may stay on and the page does not change.
+                // An exception while getting the position is shown as no GPS location.
                 await App.GetPosition();
                 if (App.CurrentPosition != null)
                 {
@@ -211,7 +218,12 @@ namespace TorbeZa.Views
                     labelGpsNotFound.Text = Consts.MessageFindLocationsNoGps;
                 }
             }
-            catch { }
+            catch
+            {
+                SetIndicator(false);
+                labelGpsNotFound.IsVisible = true;
+                labelGpsNotFound.Text = Consts.MessageFindLocationsNoGps;
+            }
             
         }
 
@@ -253,6 +265,7 @@ namespace TorbeZa.Views
         {
             lat = latitude;
             lon = longitude;
+            searched = true;
             // The old results are cleared before the request, so a failed or empty search leaves
             // an empty list rather than stale merchants.
             campFinders.Clear();

@@ -72,7 +72,7 @@ namespace TorbeZa.Views
             DataLayer.SaveUserProfile(
                     up.FirstName, up.LastName,
                     up.DateOfBirth, up.Gender,
-                    up.Email, up.ZipCode, true, (r) =>
+                    up.Email, up.ZipCode, true, (r) => Device.BeginInvokeOnMainThread(() =>
             {
                 if (r.LoginRequired == true)
                 {
@@ -86,7 +86,7 @@ namespace TorbeZa.Views
                     return;
                 }
                 DisplayAlert(Consts.AlertHeaderSaved, Consts.AlertMessageProfileSaved, Consts.AlertMessageButtonOK);
-            });
+            }));
         }
 
         protected override void OnAppearing()
@@ -95,22 +95,24 @@ namespace TorbeZa.Views
 
             // Runs on every appearance, so any unsaved edits are replaced by the stored profile
             // when the page returns.
-            DataLayer.GetUserProfile((x) => 
+            // The callback may arrive off the UI thread, so the fields are filled on it.
+            DataLayer.GetUserProfile((x) => Device.BeginInvokeOnMainThread(() =>
                 {
                     if (x.Result != null)
                     {
                         userProfile = x.Result;
                         lastName.Text = userProfile.LastName;
                         firstName.Text = userProfile.FirstName;
-                        // Any non-empty gender other than "M", in any case, is shown as Female.
-                        genderPicker.SelectedIndex = string.IsNullOrEmpty(userProfile.Gender) ? 0 : (userProfile.Gender.ToUpper() == "M") ? 1 : 2;
+                        // A blank gender (the stored " ") is shown blank; any other than "M", in any
+                        // case, is shown as Female.
+                        genderPicker.SelectedIndex = string.IsNullOrWhiteSpace(userProfile.Gender) ? 0 : (userProfile.Gender.ToUpper() == "M") ? 1 : 2;
                         // A missing birth date defaults to today; saving without changing it
                         // stores today's date.
                         dobPicker.Date = userProfile.DateOfBirth.HasValue ? userProfile.DateOfBirth.Value : DateTime.Now;
                         emailEntry.Text = userProfile.Email;
                         zipEntry.Text = userProfile.ZipCode;
                     }
-                });
+                }));
         }
 
         protected override void OnDisappearing()

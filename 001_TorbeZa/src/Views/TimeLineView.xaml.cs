@@ -88,38 +88,43 @@ namespace TorbeZa.Views
             // repopulates it.
             DataLayer.GetTimeLineData(DateTime.Now.AddDays(1).Date, (args) =>
             {
-                if (args.LoginRequired)
+                // The callback may arrive off the UI thread, so collection and view changes
+                // are marshalled to it.
+                Device.BeginInvokeOnMainThread(() =>
                 {
-                    App.InvalidateUser();
-                }
-                else if (args.Error != null || args.NotConnected || args.Result == null)
-                {
-                    DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
-                }
-                else {
-                    TimeLineEntries = args.Result;
-
-                    if (args.Result.Count == 0)
+                    if (args.LoginRequired)
                     {
-                        labelNoDataFound.IsVisible = true;
+                        App.InvalidateUser();
                     }
-                    else
+                    else if (args.Error != null || args.NotConnected || args.Result == null)
                     {
-                        lstView.BatchBegin();
-                        AddToObservableCollection(args.Result);
-                        //adding "Load More" button at the end
-                        if (CanLoadMoreData())
+                        DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
+                    }
+                    else {
+                        TimeLineEntries = args.Result;
+
+                        if (args.Result.Count == 0)
                         {
-                            TimeLine.Add(new TimeLineLVEntry { });
+                            labelNoDataFound.IsVisible = true;
                         }
-                        lstView.BatchCommit();
+                        else
+                        {
+                            lstView.BatchBegin();
+                            AddToObservableCollection(args.Result);
+                            //adding "Load More" button at the end
+                            if (CanLoadMoreData())
+                            {
+                                TimeLine.Add(new TimeLineLVEntry { });
+                            }
+                            lstView.BatchCommit();
 
-                        // A fresh load restarts paging one period from now.
-                        startPoint = DateTime.Now.AddDays(Consts.TimeLinePeriod);
+                            // A fresh load restarts paging one period from now.
+                            startPoint = DateTime.Now.AddDays(Consts.TimeLinePeriod);
+                        }
                     }
-                }
-                // The indicator is hidden on every outcome, including login and error branches.
-                if (showIndicator) SetIndicator(false);        
+                    // The indicator is hidden on every outcome, including login and error branches.
+                    if (showIndicator) SetIndicator(false);        
+                });
             });
         }
 
@@ -215,30 +220,35 @@ namespace TorbeZa.Views
 				SetIndicator (true);
 				// Visits and coupons both fetch detail data first; the page opened depends on the
 				// entry type.
-				DataLayer.GetTimeLineDetailData (te.CustomerVisitJournalID, te.CampaignCustomerID, async (args) =>
+				DataLayer.GetTimeLineDetailData (te.CustomerVisitJournalID, te.CampaignCustomerID, (args) =>
 				{
-					if (args.LoginRequired)
+					// The callback may arrive off the UI thread, so alerts and navigation are
+					// marshalled to it.
+					Device.BeginInvokeOnMainThread(async () =>
 					{
-						App.InvalidateUser();
-					}
-					else if (args.Error != null || args.NotConnected || args.Result == null)
-					{
-						await DisplayAlert (Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
-					} else
-					{
-						// Hidden before navigation so the indicator and disabled list do not
-						// remain while the detail page is pushed.
-						SetIndicator (false);
-						var d = args.Result;
-                        if (te.TimeLineType == TimeLineType.Coupon)
-                        {
-							await Navigation.PushAsync (new CouponDetailsView (tle, args.Result));
-						} else if (te.TimeLineType == TimeLineType.Visit)
+						if (args.LoginRequired)
 						{
-							await Navigation.PushAsync (new VisitDetailsView (tle, args.Result));
-                        }
-					}
-					SetIndicator (false);
+							App.InvalidateUser();
+						}
+						else if (args.Error != null || args.NotConnected || args.Result == null)
+						{
+							await DisplayAlert (Consts.AlertHeaderError, Consts.AlertMessageErrorConnecting, Consts.AlertMessageButtonOK);
+						} else
+						{
+							// Hidden before navigation so the indicator and disabled list do not
+							// remain while the detail page is pushed.
+							SetIndicator (false);
+							var d = args.Result;
+							if (te.TimeLineType == TimeLineType.Coupon)
+							{
+								await Navigation.PushAsync (new CouponDetailsView (tle, args.Result));
+							} else if (te.TimeLineType == TimeLineType.Visit)
+							{
+								await Navigation.PushAsync (new VisitDetailsView (tle, args.Result));
+							}
+						}
+						SetIndicator (false);
+					});
 				});
 			}
 		}
@@ -344,8 +354,7 @@ namespace TorbeZa.Views
 			//Time Ago
 			TimeSpan ts = DateTime.Now.Subtract (tle.TimeLineDate);
 			// Age buckets, for example 90 minutes gives "1h", 3.4 days gives "3d", 20 days gives
-			// "2W", 100 days gives "3M", 400 days gives "1Y", 800 days gives "2Y". An age of
-			// exactly 7 days matches no week or month branch and falls into "1Y".
+			// "2W", 100 days gives "3M", 400 days gives "1Y", 800 days gives "2Y".
 			if (ts.TotalMinutes < 60) {
 				TimeAgo = (ts.Minutes).ToString () + "m";
 			} else if (ts.TotalHours < 24) {
@@ -354,7 +363,7 @@ namespace TorbeZa.Views
 			} else if (ts.TotalDays < 7) {
 				//days
 				TimeAgo = Math.Round (ts.TotalDays, 0).ToString () + "d";
-			} else if (ts.TotalDays > 7 && ts.TotalDays <= 30) {
+			} else if (ts.TotalDays >= 7 && ts.TotalDays <= 30) {
 				//weeks
 				TimeAgo = ((int)ts.TotalDays / 7).ToString () + "W";
 			} else if (ts.TotalDays > 30 && ts.TotalDays < 365) {
