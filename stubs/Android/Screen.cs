@@ -177,10 +177,11 @@ namespace Xamarin.Forms.Platform.Android
                 foreach (var page in chain.AsEnumerable().Reverse().Where(p => !now.Contains(p)))
                     page.SendDisappearing();
                 foreach (var page in now)
+                {
                     page.IsPlatformEnabled = true;
-                chain = now;
-                foreach (var page in now)
                     Watch(page);
+                }
+                chain = now;
                 foreach (var page in now)
                     page.SendAppearing();
                 WaitQuiet();

@@ -25,15 +25,11 @@ namespace TorbeZa.Common
 			RESTLayer.GetXMLAsync(new Uri(googleQueryUri), new Completed<string>((CompletedArgs<string> result) => {
 
 				GeocoderResult gResult = new GeocoderResult();
-				CompletedArgs<GeocoderResult> groupResult = new CompletedArgs<GeocoderResult>();
-
-				// A failed request has no text to read: its flags are handed on, with no result.
+				// The request's flags are handed on; a failed request has no text to read and no result.
+				CompletedArgs<GeocoderResult> groupResult = new CompletedArgs<GeocoderResult> { Error = result.Error,
+					Cancelled = result.Cancelled, LoginRequired = result.LoginRequired, NotConnected = result.NotConnected };
 				if (result.Result == null)
 				{
-					groupResult.Error = result.Error;
-					groupResult.Cancelled = result.Cancelled;
-					groupResult.LoginRequired = result.LoginRequired;
-					groupResult.NotConnected = result.NotConnected;
 					if (completed != null)
 						completed.Invoke(groupResult);
 					return;
