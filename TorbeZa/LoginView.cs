@@ -34,11 +34,11 @@ namespace TorbeZa
 			btnForgotPW.Clicked += HandlePWClicked;
 			btnNewUser.Clicked += HandlePWClicked;
 
-			var ex = string.Empty;
+			var savedLogin = string.Empty;
 			var saveAndLoad = DependencyService.Get<ISaveAndLoad>();
 			try
 			{
-				ex = saveAndLoad.LoadText("log");
+				savedLogin = saveAndLoad.LoadText("log");
 			}
 			catch
 			{  
@@ -52,12 +52,12 @@ namespace TorbeZa
 				App.SetDeviceToken(string.Empty);
 			}
 
-			if (!string.IsNullOrEmpty(ex))
+			if (!string.IsNullOrEmpty(savedLogin))
 			{
 				loginStack.IsVisible = false;
-				var tmp = new string[] { "|-|" };
-				phone = ex.Split(tmp, StringSplitOptions.None)[0];
-				pw = ex.Split(tmp, StringSplitOptions.None)[1];
+				var separator = new string[] { "|-|" };
+				phone = savedLogin.Split(separator, StringSplitOptions.None)[0];
+				pw = savedLogin.Split(separator, StringSplitOptions.None)[1];
 				userEntry.Text = phone;
 				pwEntry.Text = pw;
 
@@ -201,7 +201,7 @@ namespace TorbeZa
 						saveAndLoad.SaveText("log", phone + "|-|" + pw);
 						var loginInfoAndTimeline = result.Result;
 
-						var ModalNav = new NavigationPage(new MainPage(loginInfoAndTimeline))
+						var modalNav = new NavigationPage(new MainPage(loginInfoAndTimeline))
 						{
 							BarBackgroundColor = App.NavBarColor,
 							BarTextColor = Color.White
@@ -210,10 +210,10 @@ namespace TorbeZa
 						App.Phone = phone;
 						App.PW = pw;
 
-						App.MainNavigation = (MainPage)ModalNav.CurrentPage;
+						App.MainNavigation = (MainPage)modalNav.CurrentPage;
 
 						// app returned to login page and needs to re-sign in
-						((MainPage)ModalNav.CurrentPage).MainNavigationNeedsToClose += async (sender, e) =>
+						((MainPage)modalNav.CurrentPage).MainNavigationNeedsToClose += async (sender, e) =>
 						{
 							await Navigation.PopModalAsync();
 							await DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorCreds, Consts.AlertMessageButtonOK);
@@ -221,7 +221,7 @@ namespace TorbeZa
 							pwEntry.Text = string.Empty;
 						};
 
-						await Navigation.PushModalAsync(ModalNav);
+						await Navigation.PushModalAsync(modalNav);
 					}
 				});
 

@@ -13,7 +13,7 @@ namespace TorbeZa
 		public enum ActivePage { Timeline, Explore, Offers, Profile, More, Other };
 		private TimeLineView TimeLinePage { get; set; }
 
-		FindLocationsView flv;
+		FindLocationsView findLocationsView;
 
 		public ActivePage VisiblePage { get; set; }
 
@@ -25,7 +25,7 @@ namespace TorbeZa
 			App.StartGps();//ios user will see dialog
 
 			//fixing android null activity
-			flv = new FindLocationsView()
+			findLocationsView = new FindLocationsView()
 			{
 				Title = "Explore",
 				Icon = Consts.IconExplore
@@ -37,7 +37,7 @@ namespace TorbeZa
 				Icon = Consts.IconTimeline
 			};
 			this.Children.Add(TimeLinePage);
-			this.Children.Add(flv);
+			this.Children.Add(findLocationsView);
 
 			this.Children.Add(new OfferSignupScanView() { Title = "Capture", Icon = Consts.IconCapture });
 			this.Children.Add(new ProfileView() { Title = "Profile", Icon = Consts.IconProfile });

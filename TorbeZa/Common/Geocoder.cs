@@ -26,12 +26,12 @@ namespace TorbeZa.Common
 
 				GeocoderResult gResult = new GeocoderResult();
 				// The request's flags are handed on; a failed request has no text to read and no result.
-				CompletedArgs<GeocoderResult> groupResult = new CompletedArgs<GeocoderResult> { Error = result.Error,
+				CompletedArgs<GeocoderResult> args = new CompletedArgs<GeocoderResult> { Error = result.Error,
 					Cancelled = result.Cancelled, LoginRequired = result.LoginRequired, NotConnected = result.NotConnected };
 				if (result.Result == null)
 				{
 					if (completed != null)
-						completed.Invoke(groupResult);
+						completed.Invoke(args);
 					return;
 				}
 
@@ -59,13 +59,13 @@ namespace TorbeZa.Common
 				{
 					// On a non-OK status the result still carries a GeocoderResult with both
 					// coordinates at 0, so callers must check Error first.
-					groupResult.Error = new Exception("Unable to find location specified.");
+					args.Error = new Exception("Unable to find location specified.");
 				}
 
-				groupResult.Result = gResult;
+				args.Result = gResult;
 				
 				if (completed != null)
-					completed.Invoke(groupResult);
+					completed.Invoke(args);
 
 			}));
 		}

@@ -18,13 +18,13 @@ namespace TorbeZa.Views
 			merchantNameLabel.BindingContext = tle;
 			merchantNameLabel.SetBinding(Label.TextProperty, new Binding(".", converter: new MerchantOrGroupConverter()));
 			//Logo
-			imgxLogo.Source = new UriImageSource
+			imgLogo.Source = new UriImageSource
 			{
 				CachingEnabled = true,
 				Uri = new Uri(tle.MerchantLogoUrl == null ? Consts.UrlGenericLogo : tle.MerchantLogoUrl)
 			};
-			imgxLogo.HeightRequest = 120;
-			imgxLogo.Aspect = Aspect.AspectFit;
+			imgLogo.HeightRequest = 120;
+			imgLogo.Aspect = Aspect.AspectFit;
 
 			couponTextLabel.Text = tle.CouponText;
 			couponCodeLabel.Detail = tled.CouponCode;

@@ -52,13 +52,13 @@ namespace TorbeZa.Views
 				}
 			}
 			//Logo
-			imgxLogo.Source = new UriImageSource
+			imgLogo.Source = new UriImageSource
 			{
 				CachingEnabled = true,
 				Uri = new Uri(tle.MerchantLogoUrl == null ? Consts.UrlGenericLogo : tle.MerchantLogoUrl)
 			};
-			imgxLogo.HeightRequest = 120;
-			imgxLogo.Aspect = Aspect.AspectFit;
+			imgLogo.HeightRequest = 120;
+			imgLogo.Aspect = Aspect.AspectFit;
 
 			//Optin item
 			swOptin.On = false;
