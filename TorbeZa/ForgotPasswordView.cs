@@ -41,8 +41,7 @@ namespace TorbeZa
 				return;
 			}
 
-			var phoneNumber = userEntry.Text;
-			phoneNumber = Regex.Replace(userEntry.Text, @"\D", string.Empty);
+			var phoneNumber = Regex.Replace(userEntry.Text, @"\D", string.Empty);
 			if (phoneNumber.Length < 10)
 			{
 				DisplayAlert(Consts.AlertHeaderInvalidPhone, Consts.AlertMessageErrorInvalidPhone, 

@@ -63,7 +63,6 @@ namespace TorbeZa
 
 				activityIndicator.IsRunning = true;
 
-				var dps = DependencyService.Get<IDevicePushNotification>();
 				DataLayer.Login(phone, pw, App.DeviceToken(), App.PlatformID, 0, SignInCompleted);
 			}
 		}
@@ -213,7 +212,7 @@ namespace TorbeZa
 						App.MainNavigation = (MainPage)modalNav.CurrentPage;
 
 						// app returned to login page and needs to re-sign in
-						((MainPage)modalNav.CurrentPage).MainNavigationNeedsToClose += async (sender, e) =>
+						App.MainNavigation.MainNavigationNeedsToClose += async (sender, e) =>
 						{
 							await Navigation.PopModalAsync();
 							await DisplayAlert(Consts.AlertHeaderError, Consts.AlertMessageErrorCreds, Consts.AlertMessageButtonOK);

@@ -112,7 +112,7 @@ namespace TorbeZa
 			SetActivityIndicator(true);
 
 			// The callback may arrive off the UI thread, so the reply is shown on it.
-			DataLayer.AddCoupon(item.CampaignID, new Completed<string>((s) => Device.BeginInvokeOnMainThread(() => {
+			DataLayer.AddCoupon(item.CampaignID, (s) => Device.BeginInvokeOnMainThread(() => {
 
 				//hide spinner
 
@@ -133,7 +133,7 @@ namespace TorbeZa
 
 					App.RefreshTimeLineOnLoad = true;
 				}
-			})));
+			}));
 			
 			// Clearing the selection lets the same row be tapped again; this raises ItemSelected
 			// with a null item, which the check above ignores.

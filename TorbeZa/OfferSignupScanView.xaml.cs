@@ -19,7 +19,7 @@ namespace TorbeZa
 				var text = searchBar.Text;
 
 				// The callback may arrive off the UI thread, so the reply is shown on it.
-				DataLayer.SendKeyword(text, new Completed<string>((result) => Device.BeginInvokeOnMainThread(() => {
+				DataLayer.SendKeyword(text, (result) => Device.BeginInvokeOnMainThread(() => {
 					
 					// A login failure also clears the stored user so the user is asked to log in
 					// again.
@@ -39,7 +39,7 @@ namespace TorbeZa
 						searchBar.Text = string.Empty;
 						App.RefreshTimeLineOnLoad = true;
 					}
-				})));
+				}));
 			};
 
 			imgInstructions.Aspect = Aspect.AspectFill;

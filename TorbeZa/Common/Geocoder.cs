@@ -22,7 +22,7 @@ namespace TorbeZa.Common
 			// would otherwise alter the request.
 			string googleQueryUri = googleApiBaseAddress + query;
 
-			RESTLayer.GetXMLAsync(new Uri(googleQueryUri), new Completed<string>((CompletedArgs<string> result) => {
+			RESTLayer.GetXMLAsync(new Uri(googleQueryUri), (result) => {
 
 				GeocoderResult gResult = new GeocoderResult();
 				// The request's flags are handed on; a failed request has no text to read and no result.
@@ -67,7 +67,7 @@ namespace TorbeZa.Common
 				if (completed != null)
 					completed.Invoke(args);
 
-			}));
+			});
 		}
 	}
 }

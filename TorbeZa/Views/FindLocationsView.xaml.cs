@@ -88,7 +88,7 @@ namespace TorbeZa.Views
             };
 
             //GPS search button
-            ToolbarItems.Add(new ToolbarItem("GPS Search", Consts.IconGPS, new Action(() =>
+            ToolbarItems.Add(new ToolbarItem("GPS Search", Consts.IconGPS, () =>
             {
                 // The spinner doubles as a busy flag; ignoring taps while it runs keeps two
                 // searches from racing to fill campFinders.
@@ -106,7 +106,7 @@ namespace TorbeZa.Views
                 searchedByGps = true;
                 map.IsShowingUser = true;
                 GetLocationsByGps();
-            })));
+            }));
 
             //map toggle
             var tb = new ToolbarItem();

@@ -238,7 +238,6 @@ namespace TorbeZa.Views
 							// Hidden before navigation so the indicator and disabled list do not
 							// remain while the detail page is pushed.
 							SetIndicator (false);
-							var d = args.Result;
 							if (te.TimeLineType == TimeLineType.Coupon)
 							{
 								await Navigation.PushAsync (new CouponDetailsView (tle, args.Result));
