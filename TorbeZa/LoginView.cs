@@ -63,7 +63,7 @@ namespace TorbeZa
 
 				activityIndicator.IsRunning = true;
 
-				DataLayer.Login(phone, pw, App.DeviceToken(), App.PlatformID, 0, SignInCompleted);
+				DataLayer.Login(phone, pw, App.DeviceToken(), App.PlatformID, App.GroupID, SignInCompleted);
 			}
 		}
 
@@ -97,7 +97,7 @@ namespace TorbeZa
 
 			var dps = DependencyService.Get<IDevicePushNotification>();
 			var deviceToken = dps.GetDeviceToken();
-			DataLayer.Login(phone, pw, deviceToken ,App.PlatformID,0,SignInCompleted);
+			DataLayer.Login(phone, pw, deviceToken ,App.PlatformID,App.GroupID,SignInCompleted);
 		}
 
 		private void HandlePWClicked(object sender, EventArgs e)

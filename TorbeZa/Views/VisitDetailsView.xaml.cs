@@ -35,15 +35,15 @@ namespace TorbeZa.Views
 			visitDateLabel.BindingContext = tle;
 			visitDateLabel.Text = "Visit Date";
 			visitDateLabel.SetBinding (TextCell.DetailProperty, new Binding ("TimeLineDate", converter: new DateConverterWPrefix (), converterParameter: string.Empty));
-			// Point system type 2 shows points earned; any other type drops that row and may show
+			// A points merchant shows points earned; any other type drops that row and may show
 			// visits left instead.
-			if (timeLineEntryDetail.PointSystemTypeCode == 2)
+			if (timeLineEntryDetail.PointSystemTypeCode == (int)PointSystemTypeCode.Points)
 			{
 				pointsEarnedLabel.Text = "Points Earned";
 				pointsEarnedLabel.Detail = tled.PointsEarned.ToString();
 			} else
 			{
-				//Remove Pointh Earned Info
+				//Remove Points Earned Info
 				sectionInfo.Remove (pointsEarnedLabel);
 				// The remaining-visits line needs a non-negative count and a threshold target;
 				// otherwise the cell keeps its default detail.
@@ -62,8 +62,8 @@ namespace TorbeZa.Views
 
 			//Optin item
 			swOptin.On = false;
-			// Only opt-in status 2 turns the switch on; every other value leaves it off.
-			if (tled.OptInStatus == 2) {
+			// Only the opted-in status turns the switch on; every other value leaves it off.
+			if (tled.OptInStatus == (int)CustomerStatusCode.OptedIn) {
 				swOptin.On = true;
 			}
 			// Hooked after the initial On value is set, so loading the page does not fire an
